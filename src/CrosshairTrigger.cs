@@ -18,8 +18,7 @@ public class CrosshairTrigger : MonoBehaviour
                 // Listening for destruction keeps destroyed objects out of the list.
                 targetable.AddListenerDestroyed(OnObjectRemoved);
                 items.Add(other.attachedRigidbody.transform);
-                // The comparer sorts nearest first, so items[0] is the closest and the last entry
-                // is the farthest.
+                // The comparer sorts nearest first, so items[0] is the closest.
                 items.Sort(new DistanceComparer(transform.position));
             }
         }
@@ -44,13 +43,13 @@ public class CrosshairTrigger : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns null when the list is empty.
+    /// Returns the nearest target, or null when the list is empty.
     /// </summary>
     public Transform GetTarget()
     {
         if (items.Count > 0)
         { 
-            return items[items.Count - 1];
+            return items[0];
         }
         return null;
     }

@@ -38,9 +38,9 @@ public static class Explosion
             if (hitable != null)
             {
                 // Measured from the target's pivot, which can lie beyond the radius even when its
-                // collider overlaps; the factor can then go negative.
+                // collider overlaps; the factor is then clamped at 0: no damage and no push.
                 var hitDir = (hitable as MonoBehaviour).transform.position - position;
-                var normedSqrMagn = 1f - Vector3.SqrMagnitude(hitDir) / radiusSqr;
+                var normedSqrMagn = Mathf.Max(0f, 1f - Vector3.SqrMagnitude(hitDir) / radiusSqr);
                 // Counts as player damage, so kills from any explosion pay out.
                 hitable.Hit((int)(maxDamage * normedSqrMagn), hitDir.normalized * normedSqrMagn * maxImpulse, true);
             }

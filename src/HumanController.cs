@@ -154,7 +154,7 @@ public class HumanController : Bot, IHitable
 
 	private void DeathHappened(Vector3 pos)
 	{
-		this.NewDestination(true);
+		this.nav.SetDestination(this.NewDestination(true));
 		// Fear lasts 20 seconds, and during that time Update forces the faster speed.
 		this.fearTimer = 20;
 		Managers.AudioManager.PlaySound("ScreamMale" + Random.Range(1, 4), this.gameObject, volume: 1, maxDistance: 50, minDistanse: 5);
@@ -162,7 +162,7 @@ public class HumanController : Bot, IHitable
 
 	public void Scare()
 	{
-		this.NewDestination(true);
+		this.nav.SetDestination(this.NewDestination(true));
 		this.fearTimer = 20;
 		Managers.AudioManager.PlaySound("ScreamMale" + Random.Range(1, 4), this.gameObject, volume: 1, maxDistance: 50, minDistanse: 5);
 	}

@@ -160,10 +160,9 @@ public class ShopManager : MonoBehaviour
             upgradeBars[7].upgradePrices[i] = upgradesData[i + 1].speedcost;
         }
         LoadPrefs();
+        // The shop opens on the saved selection rather than overwriting it with item 0.
+        currentViewedItem = currentSelectedItem;
         RefreshGallery();
-        // SelectItem stores currentViewedItem as the selection, overwriting the value LoadPrefs
-        // just read.
-        SelectItem();
     }
 
     #region Managment

@@ -282,17 +282,15 @@ namespace Controllers
 
         public void AddHP(int percents)
         {
-            // healthMax / 100 is integer division, so with healthMax 150 and 10 percent the gain
-            // is 1 * 10 = 10, not 15. Any healthMax below 100 gains nothing at all.
-            health += healthMax / 100 * percents;
+            // Float division, as in AddShield: with healthMax 150 and 10 percent the gain is 15.
+            health += healthMax / 100f * percents;
             if (health > healthMax) health = healthMax;
         }
 
         private void SpentHp(int amount)
         {
-            // Same crossing test as the shield warning, but the 25% line is also integer-divided.
-            // For healthMax 150 the line is 1 * 25 = 25.
-            if (health > healthMax / 100 * 25 && health - amount < healthMax / 100 * 25) AudioManager.PlaySound("lowHp", 1f);
+            // Same crossing test as the shield warning. For healthMax 150 the line is 37.5.
+            if (health > healthMax / 100f * 25 && health - amount < healthMax / 100f * 25) AudioManager.PlaySound("lowHp", 1f);
             health -= amount;
         }
 
@@ -595,10 +593,9 @@ namespace Controllers
             if (IsDead) return;
 
             state.Update();
-            // Regenerates energyMax / 100 per second, and the division is on integers. For
-            // example, energyMax 150 gains 1 per second, and anything below 100 gains 0. Energy
+            // Regenerates 1% of energyMax per second: energyMax 150 gains 1.5 per second. Energy
             // can pass energyMax by one frame's worth.
-            if (energy < energyMax) energy += energyMax / 100 * Time.deltaTime;
+            if (energy < energyMax) energy += energyMax / 100f * Time.deltaTime;
             UiManager.Instance.UpdateInfoPanel();
         }
 
@@ -873,8 +870,8 @@ namespace Controllers
 
         public void OnAnimationPunch()
         {
-            // Unlike the landing wave, this mask does not exclude the Player layer.
-            Explosion.Explode(punchWaveParticle, transform.position, 10, punchDamage, 15, ~LayerMask.GetMask("Triggers", "Ignore Raycast", "PlayerCarTrigger"));
+            // Like the landing wave, this mask leaves out the Player layer, so the hero is not hit.
+            Explosion.Explode(punchWaveParticle, transform.position, 10, punchDamage, 15, ~LayerMask.GetMask("Triggers", "Ignore Raycast", "PlayerCarTrigger", "Player"));
         }
 
         public void OnAnimationRecover()
@@ -945,8 +942,8 @@ namespace Controllers
             rigid.isKinematic = false;
             // On foot, the death camera takes over the gameplay camera's pose. Otherwise it is
             // placed 2 units above the body.
-            deathCamera.transform.position = state.CurrentState != State.Walking ? transform.position + 2 * Vector3.up : cameraTransform.GetComponentInChildren<Camera>().transform.position;
-            deathCamera.transform.rotation = state.CurrentState != State.Walking ? Quaternion.identity : cameraTransform.GetComponentInChildren<Camera>().transform.rotation;
+            deathCamera.transform.position = state.CurrentState != State.Walking ? transform.position + 2 * Vector3.up : cameraTransform.GetComponentInChildren<Camera>(true).transform.position;
+            deathCamera.transform.rotation = state.CurrentState != State.Walking ? Quaternion.identity : cameraTransform.GetComponentInChildren<Camera>(true).transform.rotation;
             robotMeshRenderer.sharedMaterials = new Material[] { BurnedMaterial, BurnedMaterial };
             Instantiate(burnParticle, transform.position, Quaternion.identity, transform);
 
