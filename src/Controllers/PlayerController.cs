@@ -494,6 +494,8 @@ namespace Controllers
 
         void FlyingStateFixedUpdate()
         {
+            // The dragon's gun fires each step while held, as the robot's does in WalkingStateUpdate.
+            if (isHelicopterMachineGunShooting) ButtonMachinegun();
             UpdateCrosshair();
             GroundedCheckDragon();
             if (isGrounded)
