@@ -32,12 +32,6 @@ namespace UnityEngine
             get { return playing || oneShots.Count > 0; }
         }
 
-        public float time
-        {
-            get { return position; }
-            set { position = value; }
-        }
-
         public void Play()
         {
             if (clip == null || !enabled || !gameObject.activeInHierarchy)

@@ -88,11 +88,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return isOn; }
-        }
     }
 
     public class MonoBehaviour : Behaviour

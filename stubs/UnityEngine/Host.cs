@@ -73,11 +73,6 @@ namespace UnityEngine
             return name != null && scenes.ContainsKey(name) ? scenes[name].Key : -1;
         }
 
-        public static bool IsRegistered(string name)
-        {
-            return scenes.ContainsKey(name);
-        }
-
         internal static AsyncOperation RequestScene(string name)
         {
             pendingScene = name;

@@ -36,11 +36,6 @@ namespace UnityEngine
             get { return (Touch[])current.Clone(); }
         }
 
-        public static int touchCount
-        {
-            get { return current.Length; }
-        }
-
         public static bool GetKeyDown(KeyCode key)
         {
             return pressed.Contains(key);

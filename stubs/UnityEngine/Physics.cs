@@ -154,22 +154,6 @@ namespace UnityEngine
             return layer;
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layers.Count == 0)
-            {
-                ResetNames();
-            }
-            foreach (KeyValuePair<string, int> named in layers)
-            {
-                if (named.Value == layer)
-                {
-                    return named.Key;
-                }
-            }
-            return "";
-        }
-
         internal static void ResetNames()
         {
             layers.Clear();

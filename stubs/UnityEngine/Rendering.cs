@@ -56,25 +56,15 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Color color = Color.white;
-
         public Material(string name)
         {
             this.name = name;
-        }
-
-        public Material(Material source)
-        {
-            name = source.name;
-            color = source.color;
         }
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         private Material[] materials = new Material[0];
-        [System.NonSerialized] private bool ownMaterial;
 
         public Material sharedMaterial
         {
@@ -84,38 +74,13 @@ namespace UnityEngine
                 Material[] copy = materials.Length > 0 ? (Material[])materials.Clone() : new Material[1];
                 copy[0] = value;
                 materials = copy;
-                ownMaterial = false;
             }
         }
 
         public Material[] sharedMaterials
         {
             get { return (Material[])materials.Clone(); }
-            set
-            {
-                materials = value == null ? new Material[0] : (Material[])value.Clone();
-                ownMaterial = false;
-            }
-        }
-
-        // As in Unity, the first use makes this renderer its own copy of the shared material.
-        public Material material
-        {
-            get
-            {
-                if (!ownMaterial && sharedMaterial != null)
-                {
-                    Material source = sharedMaterial;
-                    sharedMaterial = new Material(source) { name = source.name + " (Instance)" };
-                    ownMaterial = true;
-                }
-                return sharedMaterial;
-            }
-            set
-            {
-                sharedMaterial = value;
-                ownMaterial = true;
-            }
+            set { materials = value == null ? new Material[0] : (Material[])value.Clone(); }
         }
     }
 

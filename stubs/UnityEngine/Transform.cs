@@ -130,9 +130,5 @@ namespace UnityEngine
             return position + rotation * point;
         }
 
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
     }
 }

@@ -20,11 +20,6 @@ namespace UnityEngine.Events
             listeners.RemoveAll(l => l == call);
         }
 
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         public void Invoke()
         {
             foreach (UnityAction call in listeners.ToArray())
@@ -45,8 +40,6 @@ namespace UnityEngine.UI
     public class Image : Behaviour
     {
         public float fillAmount = 1f;
-        public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class Button : Behaviour
