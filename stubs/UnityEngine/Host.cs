@@ -305,7 +305,7 @@ namespace UnityEngine
             {
                 return value;
             }
-            if (t.IsValueType || (t.Attributes & TypeAttributes.Serializable) != 0)
+            if (t.IsValueType || t.IsDefined(typeof(SerializableAttribute), false))
             {
                 object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                 CopyFields(value, copy, map);
