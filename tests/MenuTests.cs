@@ -119,6 +119,8 @@ public class MenuTests
         Assert.False(Shown("NoMoneyWindow"));
         Press(s, "Buy");
         Assert.True(Shown("NoMoneyWindow"));
+        Press(s, "Close");
+        Assert.False(Shown("NoMoneyWindow"));
         Assert.Equal(1000, GameManager.Money);
         Assert.Equal(0, PlayerPrefs.GetInt("ItemBuyed2"));
         Assert.Equal(1, PlayerPrefs.GetInt("selectedItem"));
