@@ -116,6 +116,7 @@ public class HeroTests
         h.Hit(80, Vector3.zero);
         Bot truck = Spawn(s, "parkedTruck", 0, 10);
         GameObject beam = ((Lifesteal)Scenes.Get(h, "machineGun")).particle;
+        s.Execute("wait 0.1");
         s.Execute("hold Gun");
         s.Execute("wait 0.3");
         Assert.Equal((240, 85f, true), (Hp(truck), h.Health, beam.activeSelf));

@@ -208,6 +208,10 @@ public class WorldTests
     public void MissionKillPaysSpawnsAndStartsNext()
     {
         var s = Play();
+        s.Execute("move 1 0");
+        s.Execute("wait 1");
+        s.Execute("move 0 0");
+        s.Execute("wait 0.1");
         var arrow = Object.FindObjectOfType<Arrow2D>();
         for (int mission = 1; mission <= 2; mission++)
         {
@@ -223,6 +227,9 @@ public class WorldTests
             target.Hit(1, Vector3.zero, true);
             Assert.Equal(money + (100 + 50 * mission) * 2, GameManager.Money);
             Assert.Equal(mission + 1, MissionManager.Instance.MissionNumber);
+            Vector3 hero = Hero.transform.position;
+            float farthest = Object.FindObjectsOfType<HumanWaypoint>().Max(w => (w.transform.position - hero).sqrMagnitude);
+            Assert.Equal(farthest, (arrow.targetTransform.position - hero).sqrMagnitude, 0.01f);
             s.Execute("wait 0.1");
         }
         Assert.Equal(1, EnemyManager.Instance.TrucksCount);

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace Managers
 {
     /// <summary>
-    /// Runs the missions: each puts a target pedestrian ahead of the hero, and killing it ends
-    /// the mission and starts the next.
+    /// Runs the missions: each puts a target pedestrian at the human waypoint farthest from the
+    /// hero, and killing it ends the mission and starts the next.
     /// </summary>
     public class MissionManager : MonoBehaviour
     {
@@ -44,11 +44,15 @@ namespace Managers
 
         private void StartMission()
         {
-            Transform playerTransform = PlayerController.instance.transform;
-            Transform waypoint = TrafficManager.Instance.GetNextHumanWaypoint(playerTransform.position, playerTransform.forward);
-            if (waypoint == null)
+            // The farthest human waypoint, so that the target is sought out and not already in the crosshair.
+            var comparer = new DistanceComparer(PlayerController.instance.transform.position);
+            Transform waypoint = null;
+            foreach (HumanWaypoint candidate in FindObjectsOfType<HumanWaypoint>())
             {
-                waypoint = TrafficManager.Instance.GetNextHumanWaypoint(playerTransform.position, -playerTransform.forward);
+                if (waypoint == null || comparer.Compare(candidate.transform, waypoint) > 0)
+                {
+                    waypoint = candidate.transform;
+                }
             }
 
             if (waypoint == null)
