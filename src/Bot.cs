@@ -44,9 +44,12 @@ public class Bot : MonoBehaviour, ITargetable
         return !IsDead;
     }
 
+    /// <summary>
+    /// The middle of the body, where the crosshair and aimed shots go: the centre of its collider.
+    /// </summary>
     public virtual Vector3 GetCenter()
     {
-        return transform.position;
+        return GetComponent<Collider>().bounds.center;
     }
 
     public virtual void OnAnimationEnd()

@@ -140,6 +140,12 @@ public class HeroTests
         s.Execute("press Shoot");
         s.Execute("wait 1");
         Assert.Equal((295, 300), (Hp(near), Hp(far)));
+        // A helicopter's body hovers 6 m above its pivot; the held gun aims at the body.
+        near.transform.position = far.transform.position = new Vector3(0, 0, 200);
+        Bot helicopter = Spawn(s, "helicopter", 0, 12);
+        s.Execute("hold Gun");
+        s.Execute("wait 4");
+        Assert.True(helicopter.IsDead);
     }
 
     [Fact]

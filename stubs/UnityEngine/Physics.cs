@@ -28,6 +28,8 @@ namespace UnityEngine
             }
         }
 
+        public Bounds bounds => new Bounds { center = transform.TransformPoint(Offset) };
+
         internal virtual Vector3 Offset => Vector3.zero;
         internal virtual Vector3 Half => Vector3.zero;
         internal virtual float Radius => 0f;
@@ -99,6 +101,11 @@ namespace UnityEngine
         public Rigidbody rigidbody { get; }
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
         public Transform transform => gameObject.transform;
+    }
+
+    public struct Bounds
+    {
+        public Vector3 center;
     }
 
     public struct RaycastHit
