@@ -89,7 +89,7 @@ public class HeroTests
     public void KickPunchShoot()
     {
         PlayerController h = Play(out Session s);
-        Bot bot = Spawn(s, "soldier", 0, 1);
+        Bot kicked = Spawn(s, "soldier", 0, 1), bot = kicked;
         s.Execute("press Kick");
         s.Execute("wait 0.2");
         Assert.Equal(100, Hp(bot));
@@ -100,7 +100,10 @@ public class HeroTests
         Assert.Equal(95f, h.Energy);
         s.Execute("wait 0.4");
         Assert.Equal((77, 100f, 50f), (Hp(bot), h.Health, h.Shield));
-        bot = Spawn(s, "soldier", 0, 5);
+        // The kicked and punched soldiers slide on to rest near the crosshair trigger's centre.
+        s.Execute("wait 1");
+        Assert.InRange(kicked.transform.position.z, 13f, 14.5f);
+        bot = Spawn(s, "soldier", 0, 12);
         s.Execute("wait 0.3");
         float energy = h.Energy;
         s.Execute("press Shoot");

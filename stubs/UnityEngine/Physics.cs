@@ -1,6 +1,7 @@
 // Plain stand-in for the Unity engine (UnityEngine): colliders, rigidbodies, trigger and collision messages, raycasts, overlaps, layers. Geometry is simple:
 // spheres and axis-aligned boxes (a capsule is a box) at transform.TransformPoint(center), no rotation or scale; bodies fall and land on top of
-// solid colliders, nothing else pushes them (no friction, bounce or side contacts).
+// solid colliders, where the default material's dynamic friction slows their sliding (a car on the RCC stand-in's wheels rolls); nothing else
+// pushes them (no bounce or side contacts).
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -178,6 +179,7 @@ namespace UnityEngine
         private const int AllLayers = ~0;
         private const float Gravity = -9.81f;
         private const float ContactSlack = 0.01f;
+        private const float DynamicFriction = 0.6f;
 
         // Touching pairs from the last step (order as first seen); true for a trigger pair, false for a collision pair.
         private static readonly Dictionary<(Collider, Collider), bool> pairs = new Dictionary<(Collider, Collider), bool>(new PairComparer());
@@ -279,7 +281,8 @@ namespace UnityEngine
         }
 
         // Gravity and velocity, then the body is stopped on the highest solid top that its own solid colliders sank into
-        // this step while falling with their centre above it (parents move first; each body moves from where it started).
+        // this step while falling with their centre above it, and friction takes from its horizontal speed (parents move
+        // first; each body moves from where it started).
         private static void Move(Rigidbody body, Vector3 start, float dt, List<Shape> shapes)
         {
             if (body.useGravity)
@@ -317,7 +320,10 @@ namespace UnityEngine
             if (lift > 0f)
             {
                 target.y += lift;
-                body.velocity = new Vector3(body.velocity.x, MathF.Max(body.velocity.y, 0f), body.velocity.z);
+                float speed = MathF.Sqrt(body.velocity.x * body.velocity.x + body.velocity.z * body.velocity.z);
+                // A car that the RCC stand-in's wheels carry rolls instead of sliding.
+                float keep = speed > 0f && body.GetComponent<RCCCarControllerV2>() == null ? MathF.Max(speed + DynamicFriction * Gravity * dt, 0f) / speed : 1f;
+                body.velocity = new Vector3(body.velocity.x * keep, MathF.Max(body.velocity.y, 0f), body.velocity.z * keep);
             }
             body.transform.position = target;
         }
