@@ -416,7 +416,7 @@ namespace UnityEngine
 
         private static Shape Place(Collider c, Rigidbody rb)
         {
-            return new Shape { c = c, rb = rb, p = c.transform.TransformPoint(c.Offset), h = c.Half, r = c.Radius };
+            return new Shape { c = c, rb = rb, p = c.bounds.center, h = c.Half, r = c.Radius };
         }
 
         private static Vector3 Closest(Shape s, Vector3 p)
