@@ -237,6 +237,19 @@ public class WorldTests
     }
 
     [Fact]
+    public void GunHeldOnStartPointDoesNotChainMissions()
+    {
+        var s = Play();
+        s.Execute("hold Gun");
+        for (int i = 0; i < 12; i++)
+        {
+            s.Execute("look 25 0");
+            s.Execute("wait 2");
+        }
+        Assert.InRange(MissionManager.Instance.MissionNumber, 1, 3);
+    }
+
+    [Fact]
     public void LifestealBeamAndDragonRockets()
     {
         var s = Play();
