@@ -110,7 +110,12 @@ namespace Controllers
                             if (hit.collider.attachedRigidbody != null)
                             {
                                 weapon.Fire(hit.point, true, hit.normal);
-                                hit.collider.attachedRigidbody.GetComponent<IHitable>().Hit(weapon.Damage, Vector3.zero, false);
+                                // A body with no hit handler, such as a crate, only stops the shot.
+                                var hitable = hit.collider.attachedRigidbody.GetComponent<IHitable>();
+                                if (hitable != null)
+                                {
+                                    hitable.Hit(weapon.Damage, Vector3.zero, false);
+                                }
                             }
                         }
                     }
@@ -123,17 +128,20 @@ namespace Controllers
                     // destroy?
                     if (distanceToPlayerSquared > destroyRange * destroyRange)
                     {
-                        // The destroyed event is raised after the call, which is safe because
-                        // Destroy only takes effect at the end of the frame.
+                        // Destroy only takes effect at the end of the frame, so the object is
+                        // also deactivated at once: a second fixed step in the same frame must not
+                        // raise the destroyed event again.
                         Destroy(gameObject);
                         InvokeDestroyedEvent();
+                        gameObject.SetActive(false);
                     }
                 }
             }
             else
             {
                 animator.SetBool("Attacking", false);
-                if (nav.remainingDistance <= nav.stoppingDistance)
+                // While the path is still being computed the remaining distance reads zero.
+                if (!nav.pathPending && nav.remainingDistance <= nav.stoppingDistance)
                 {
                     // Reaching the return point hides the soldier; Follow shows it again.
                     IsOutside = false;
@@ -148,11 +156,11 @@ namespace Controllers
         }
 
         /// <summary>
-        /// The impulse is applied even to a dead body so blasts still push the ragdoll.
+        /// The impulse pushes the body once physics has taken it over; a dead body stays kinematic
+        /// under its ragdoll.
         /// </summary>
         public virtual void Hit(int damage, Vector3 impulse, bool isPlayerDamager)
         {
-            rigid.velocity += impulse;
             if (IsDead)
                 return;
 
@@ -160,6 +168,7 @@ namespace Controllers
 
             // Physics takes over from the agent until OnAnimationEnd calls Activate(true).
             Activate(false);
+            rigid.velocity += impulse;
             isAnimating = true;
 
             // Money, kill count and wanted level are only awarded when the player caused the

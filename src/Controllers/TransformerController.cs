@@ -56,6 +56,7 @@ namespace Controllers
                             }
                         }
                         animator.SetBool("Attacking", true);
+                        animator.SetBool("AttackingMelee", false);
                     }
                     else
                     {
@@ -74,13 +75,14 @@ namespace Controllers
                     {
                         Destroy(gameObject);
                         InvokeDestroyedEvent();
+                        gameObject.SetActive(false);
                     }
                 }
             }
             else
             {
                 animator.SetBool("Attacking", false);
-                if (nav.remainingDistance <= nav.stoppingDistance)
+                if (!nav.pathPending && nav.remainingDistance <= nav.stoppingDistance)
                 {
                     IsOutside = false;
                     gameObject.SetActive(false);

@@ -70,12 +70,25 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        [NonSerialized] public Vector3 velocity;
+        [NonSerialized] private Vector3 linearVelocity;
         [NonSerialized] public Vector3 angularVelocity;
         public bool isKinematic;
         public bool useGravity = true;
         public float mass = 1f;
         public RigidbodyConstraints constraints;
+
+        // As in the engine, a velocity set on a kinematic body is ignored.
+        public Vector3 velocity
+        {
+            get { return linearVelocity; }
+            set
+            {
+                if (!isKinematic)
+                {
+                    linearVelocity = value;
+                }
+            }
+        }
 
         // A velocity change away from position, scaled by 1 - distance / radius; nothing beyond radius or on a kinematic body.
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
