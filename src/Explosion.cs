@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 public static class Explosion
 {
@@ -11,6 +12,8 @@ public static class Explosion
 
         var colliders = Physics.OverlapSphere(position, radius, layerMask);
         var radiusSqr = radius * radius;
+        // A target with several colliders is hit once.
+        var hitables = new HashSet<IHitable>();
         foreach (var collider in colliders)
         {
             IHitable hitable = null;
@@ -35,7 +38,7 @@ public static class Explosion
                         : collider.attachedRigidbody.GetComponent<IHitable>()
                 );
             }
-            if (hitable != null)
+            if (hitable != null && hitables.Add(hitable))
             {
                 // Measured from the target's pivot, which can lie beyond the radius even when its
                 // collider overlaps; the factor is then clamped at 0: no damage and no push.
