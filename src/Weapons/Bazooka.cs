@@ -35,6 +35,11 @@ namespace Weapons
 
         protected virtual void SpawnRocket()
         {
+            // One rocket is held at a time, and only while there is ammo to fire it.
+            if (rocket != null || loadedAmmo < 1)
+            {
+                return;
+            }
             GameObject rocketgo = Instantiate(rocketPrefab, rocketSpawnpoint.position, rocketSpawnpoint.rotation);
             // Parented and zeroed so the waiting rocket moves with the weapon until it is fired.
             rocketgo.transform.parent = rocketSpawnpoint;
@@ -61,7 +66,8 @@ namespace Weapons
 
         private void Awake()
         {
-            // The first rocket appears 0.5 s after the weapon is created.
+            // The first rocket appears 0.5 s after the weapon is created, unless Start's Reload has
+            // already shown one.
             StartCoroutine(ReloadCaroutine());
         }
 

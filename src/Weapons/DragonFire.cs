@@ -11,8 +11,8 @@ namespace Weapons
             {
                 return false;
             }
-            // Spawns an extra rocket after 1 / rateOfFire seconds, besides the one the base
-            // schedules at 0.5 s.
+            // Also asks for the next rocket after 1 / rateOfFire seconds; whichever of this and the
+            // base's 0.5 s comes first shows it, as only one rocket is held.
             StartCoroutine(Delay(1 / rateOfFire));
             return true;
         }
