@@ -147,6 +147,8 @@ public class HumanController : Bot, IHitable
 		{
 			Debug.Log("Null wp", this.gameObject);
 			Debug.Break();
+			// Break only pauses the editor, so the human stays where it is.
+			return this.transform.position;
 		}
 
 		return target.position;
