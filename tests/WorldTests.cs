@@ -74,7 +74,11 @@ public class WorldTests
         s.Execute("wait 3");
         Assert.True(Vector3.Dot(soldier.transform.forward, Vector3.back) > 0.9f);
         Assert.True(Hp() < 150);
-        s.Execute("wait 7");
+        var crate = new GameObject("Crate");
+        crate.transform.position = new Vector3(0, 0, 8);
+        crate.AddComponent<BoxCollider>().size = new Vector3(4, 3, 1);
+        crate.AddComponent<Rigidbody>().isKinematic = true;
+        Assert.DoesNotContain("exception", s.Execute("wait 7"));
         Assert.InRange(chaser.transform.position.z, 19f, 21f);
         soldier.Hit(10, Vector3.zero, true);
         Assert.False(soldier.GetComponent<NavMeshAgent>().enabled);
@@ -158,7 +162,8 @@ public class WorldTests
         Assert.True(rammer.IsDead);
         var tank = Put<Tank>("tank", 12, -70);
         s.Execute("wait 14");
-        Assert.InRange(Vector3.Distance(tank.transform.position, Hero.transform.position), 27f, 30f);
+        // It brakes at 30 m and comes to rest some 3 m further on.
+        Assert.InRange(Vector3.Distance(tank.transform.position, Hero.transform.position), 26f, 30f);
         Assert.True(Hp() < 150);
         Assert.False(tank.IsDead);
     }
@@ -275,6 +280,7 @@ public class WorldTests
         s.Execute("wait 2");
         Assert.True(rocket == null);
         Assert.True(Health(target) < 100);
+        Assert.Single(Object.FindObjectsOfType<Rocket>(), r => r.transform.parent != null);
     }
 
     [Fact]
@@ -283,6 +289,8 @@ public class WorldTests
         Play();
         var near = Put<DestructableObject>("prop", 35, 30);
         var far = Put<DestructableObject>("prop", 30, 38);
+        // A second collider on the same body does not double the hit.
+        near.gameObject.AddComponent<BoxCollider>();
         Host.Frame();
         // At 5 and 8 m of 10 the factor is 1 - d²/r²: 0.75 and 0.36.
         Blast(new Vector3(30, 0, 30), 40);
