@@ -8,7 +8,7 @@ public static class Explosion
     /// </summary>
     public static void Explode(GameObject explodePrefab, Vector3 position, float radius, float maxDamage, float maxImpulse, LayerMask layerMask, bool forEnemyOnly = false)
     {
-        var exp = Object.Instantiate(explodePrefab, position, Quaternion.identity);
+        Object.Instantiate(explodePrefab, position, Quaternion.identity);
 
         var colliders = Physics.OverlapSphere(position, radius, layerMask);
         var radiusSqr = radius * radius;

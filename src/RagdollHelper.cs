@@ -12,7 +12,7 @@ public class RagdollHelper : MonoBehaviour
     /// </summary>
     public Transform Load()
     {
-        newModel = Instantiate(ragdoll, transform.position, transform.rotation) as GameObject;
+        newModel = Instantiate(ragdoll, transform.position, transform.rotation);
         newModel.transform.parent = transform.parent;
 
         var bones = GetComponentsInChildren<Transform>();

@@ -198,8 +198,7 @@ public class Tank : CarController
 
         if (isAiControling)
         {
-            Waypoint wp;
-            wp = other.GetComponent<Waypoint>();
+            Waypoint wp = other.GetComponent<Waypoint>();
             if (wp != null && currentWaypoint == wp)
             {
                 currentWaypoint = wp.GetRandomNeighbor();

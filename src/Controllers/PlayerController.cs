@@ -465,7 +465,7 @@ namespace Controllers
                     // Strafing uses half of maxSpeed. Vertical velocity is overwritten too, so
                     // gravity does not accumulate while grounded.
                     rigid.velocity = transform.forward * vertAxis * maxSpeed + transform.right * horizAxis * maxSpeed * 0.5f;
-                    animator.SetFloat("Speed", vertAxis + Math.Abs((horizAxis)));
+                    animator.SetFloat("Speed", vertAxis + Math.Abs(horizAxis));
                     animator.SetBool("Grounded", true);
                     fallTime = 0;
                 }

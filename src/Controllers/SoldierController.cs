@@ -55,7 +55,7 @@ namespace Controllers
         {
             if (nav == null)
             {
-                nav = nav = GetComponent<NavMeshAgent>();
+                nav = GetComponent<NavMeshAgent>();
 
             }
 

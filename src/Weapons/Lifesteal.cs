@@ -20,7 +20,6 @@ namespace Weapons
             loadedAmmo -= cachAmo;
 
             StopAllCoroutines();
-            var fireRotation = Quaternion.LookRotation(hitPoint - muzzleTransform.position);
             // Stays on until EndFire passes false.
             particle.SetActive(true);
             return true;
